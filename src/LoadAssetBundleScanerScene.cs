@@ -1,0 +1,147 @@
+using UnityEngine;
+using System.Collections;
+using MiniJSON;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+public class LoadAssetBundleScanerScene : MonoBehaviour
+{
+	public static int _ScanerUIversion;
+	private int process;
+	public Text ProcessText;
+	public Text titleText;  
+	public string[] titles;
+	public RawImage myImage;
+
+
+	public string assetBundleName = "scene.unity3d";
+	private float fps = 1.0f; 
+	// Use this for initialization WWW server response 
+	private string jeasonText;
+	WWW wwwJeason;
+	private IDictionary data;
+	private IDictionary data1; 
+	public static string urlUI = null;  
+
+
+
+	private WWW www2;
+	public static AssetBundle abScaner;
+	private WWW wwwUICloud;
+
+
+	void Awake ()
+	{
+	}
+	// Use this for initialization
+	void Start () {
+		urlUI = "http://giftserver.example/Communication/GiftMarkey/Image/AR/Android/giftmarkeyscanermodels.asset"; 
+		StartCoroutine (GetJeasonText ("http://giftserver.example/Communication/GiftMarkey/ARHandler.ashx/ar/show?sceneId=",-2));
+	}
+
+
+
+
+	void Update ()
+	{
+		if (wwwUICloud != null) {
+			// 获取加载进度
+			process = (int)(wwwUICloud.progress * 100f);
+		} 
+		print (string.Empty + process);
+		ProcessText.text = process + "%";
+		myImage.uvRect = new Rect (0.5f - process * 0.01f, myImage.uvRect.y, 1f, 1f);
+	}
+	void OnGUI ()
+	{
+		DrawAnimation (titles);
+	}
+
+
+	IEnumerator GetJeasonText (string jeasonUrl,int sceneId)
+	{
+		wwwJeason = new WWW (jeasonUrl + sceneId + "&onlyversion=1");
+		print (jeasonUrl + sceneId + "&onlyversion=1");
+		float elapsedTime = 0.0f; 
+		while (!wwwJeason.isDone) {
+			elapsedTime += Time.deltaTime;
+			if (elapsedTime > 10.0f)
+				break;
+			yield return null;
+		}
+		if (!wwwJeason.isDone || !string.IsNullOrEmpty (wwwJeason.error)) { 
+			Debug.LogError (string.Format ("Fail where! \n{0}", wwwJeason.error));
+		}
+		jeasonText = wwwJeason.text; 
+		print (jeasonText);
+		GetData (jeasonText); 
+		_ScanerUIversion = int.Parse (data1 ["version"].ToString ());
+		StartCoroutine (LoadUI ());
+		 
+	}
+
+	void GetData (string response)
+	{
+		data = (IDictionary)Json.Deserialize (response); 
+		data1 = (IDictionary)data ["data"]; 
+		print (data1 ["version"].ToString ());
+	}
+
+	IEnumerator LoadUIAssets ()
+	{
+		string assetBundlePath = "http://giftserver.example/Communication/GiftMarkey/Image/AR/Android/";
+		string manifestPath = assetBundlePath + "AssetBundles.ab";
+		WWW wwwManifest = WWW.LoadFromCacheOrDownload (manifestPath, _ScanerUIversion);
+		yield return wwwManifest;
+		if (wwwManifest.error == null) {
+			AssetBundle manifestBundle = wwwManifest.assetBundle;
+			AssetBundleManifest manifest = (AssetBundleManifest)manifestBundle.LoadAsset ("AssetBundleManifest"); 
+			manifestBundle.Unload (false);
+			string[] depedentAssetBundles = manifest.GetAllDependencies (assetBundleName);
+			AssetBundle[] abs = new AssetBundle[depedentAssetBundles.Length];
+			for (int i = 0; i < depedentAssetBundles.Length; i++) {
+				WWW www = WWW.LoadFromCacheOrDownload (assetBundlePath + depedentAssetBundles [i], _ScanerUIversion);
+				yield return www;
+				if (www.error == null) {
+					abs [i] = www.assetBundle;
+				} 
+			} 
+			www2 = WWW.LoadFromCacheOrDownload (assetBundlePath + assetBundleName, _ScanerUIversion);
+			yield return www2;
+			AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
+			yield return async;
+
+		} else {
+			Debug.Log (wwwManifest.error);
+		}
+	}
+	IEnumerator LoadUI ()
+	{
+		wwwUICloud = WWW.LoadFromCacheOrDownload (urlUI, _ScanerUIversion);
+		yield return wwwUICloud;
+		if (!string.IsNullOrEmpty (wwwUICloud.error)) {
+			Debug.Log (wwwUICloud.error); 
+		} else {
+			abScaner = wwwUICloud.assetBundle;   
+			StartCoroutine (LoadUIAssets ()); 
+		}  
+	} 
+	private float time = 0.0f;
+	private int nowFram = 0;
+	void DrawAnimation (string[] title)
+	{
+		time += Time.deltaTime;
+		//计时器的时间+上两帧的时间
+		if (time >= 1f / fps) { 
+			nowFram ++; 
+			time = 0;
+			//重置时间，这很重要，因为下次要重新计算是否过了1秒钟  
+			if (nowFram >= title.Length) {
+				//当记录的当前帧大于等于总帧数,说明动画播放完了  
+				nowFram = 0; 
+			}
+		} 
+		titleText.text = title [nowFram]; 
+	}
+
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Collections;
+
+public class LoadAssets : MonoBehaviour {
+	public string manifestName = "IOS";
+	public string assetBundleName = "scene.unity3d";
+	// Use this for initialization
+	IEnumerator Start () {
+		string assetBundlePath = "file://D:/work/unity/UnitySpaces/GiftMarkeyV2/GiftMarkey/Assets/StreamingAssets/AssetBundles/iOS/";
+		 
+		string manifestPath = assetBundlePath + manifestName;
+		WWW wwwManifest = WWW.LoadFromCacheOrDownload (manifestPath, 0);
+		yield return wwwManifest;
+		if (wwwManifest.error == null) {
+			AssetBundle manifestBundle = wwwManifest.assetBundle;
+			AssetBundleManifest manifest = (AssetBundleManifest)manifestBundle.LoadAsset ("AssetBundleManifest"); 
+			manifestBundle.Unload(false);
+		    string[] depedentAssetBundles = manifest.GetAllDependencies(assetBundleName);
+			AssetBundle[] abs = new AssetBundle[depedentAssetBundles.Length];
+			for (int i = 0; i < depedentAssetBundles.Length; i++) {
+				WWW www = WWW.LoadFromCacheOrDownload(assetBundlePath + depedentAssetBundles[i], 0);
+				yield return www;
+				abs[i] = www.assetBundle;
+			}
+			WWW www2 = WWW.LoadFromCacheOrDownload(assetBundlePath + assetBundleName, 0);
+			yield return www2; 
+			if (www2.error == null) {
+				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
+				yield return async; 
+			} else {
+				Debug.Log (www2.error);
+			}
+		} else {
+			Debug.Log (wwwManifest.error);
+		}
+	}
+}
