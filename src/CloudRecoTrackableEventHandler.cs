@@ -1191,6 +1191,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                 Drinkobj.transform.localScale = new Vector3(1f, 1f, 1f);
                 Drinkobj.transform.localPosition = new Vector3(0, 0, 0);
             }
+            StartCoroutine(WeitSeconds());
         }else if(_motionName == "isMiss")
         {
             // Hand and head are found by the rig bone names of the active character, so the board

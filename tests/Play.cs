@@ -1,0 +1,56 @@
+// Runs the scripts as the Player joins them, with the gift server stand-in on 127.0.0.1 as their server.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using Microsoft.AspNetCore.Builder;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Play {
+	static readonly StringWriter log = new StringWriter();
+	static readonly WebApplication server = Start();
+	readonly int mark;
+
+	static WebApplication Start() {
+		WebApplication app = GiftServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=None" });
+		app.StartAsync().Wait();
+		HttpClient.DefaultProxy = new WebProxy(app.Urls.First());
+		Environment.CurrentDirectory = Directory.CreateTempSubdirectory().FullName;
+		Player.Setup(Environment.CurrentDirectory);
+		Console.SetOut(log);
+		Console.SetError(log);
+		return app;
+	}
+
+	protected Play() {
+		mark = server == null ? 0 : log.ToString().Length;
+		PlayerPrefs.SetString("responsePW", "");
+		InputWords.startTyping = false;
+	}
+
+	protected string Log => log.ToString().Substring(mark);
+
+	protected static string Do(params string[] commands) => string.Concat(commands.Select(Player.Do));
+
+	protected static void Until(Func<bool> done, double seconds = 10) {
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done() && DateTime.UtcNow < end)
+			Do("wait 0.05");
+		Assert.True(done());
+	}
+
+	protected static GameObject Find(string name) => GameObject.Find(name);
+
+	// Unlocks the gift with this password and waits for the scanner and the gift's downloads.
+	protected static CloudRecoTrackableEventHandler Scanner(string password) {
+		Player.Open("PasswordScene");
+		Do("type " + password);
+		Until(() => Host.activeScene == "Vuforia-3-CloudRecognition");
+		Do("wait 0.3");
+		return UnityEngine.Object.FindObjectOfType<CloudRecoTrackableEventHandler>();
+	}
+}
