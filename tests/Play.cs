@@ -12,22 +12,21 @@ using Xunit;
 
 public abstract class Play {
 	static readonly StringWriter log = new StringWriter();
-	static readonly WebApplication server = Start();
+	static readonly WebApplication server;
 	readonly int mark;
 
-	static WebApplication Start() {
-		WebApplication app = GiftServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=None" });
-		app.StartAsync().Wait();
-		HttpClient.DefaultProxy = new WebProxy(app.Urls.First());
+	static Play() {
+		server = GiftServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=None" });
+		server.StartAsync().Wait();
+		HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
 		Environment.CurrentDirectory = Directory.CreateTempSubdirectory().FullName;
 		Player.Setup(Environment.CurrentDirectory);
 		Console.SetOut(log);
 		Console.SetError(log);
-		return app;
 	}
 
 	protected Play() {
-		mark = server == null ? 0 : log.ToString().Length;
+		mark = log.ToString().Length;
 		PlayerPrefs.SetString("responsePW", "");
 		InputWords.startTyping = false;
 	}
