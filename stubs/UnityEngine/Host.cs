@@ -36,10 +36,8 @@ namespace UnityEngine {
 		}
 
 		public static void MakeAsset(GameObject root) {
-			foreach (GameObject g in root.Tree()) {
-				g.asset = true;
+			foreach (GameObject g in root.Tree())
 				scene.Remove(g);
-			}
 		}
 
 		public static void Frame() {
@@ -174,7 +172,7 @@ namespace UnityEngine {
 		public static int width, height;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	public struct Touch {
 		public int fingerId;

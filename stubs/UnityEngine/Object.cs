@@ -58,7 +58,6 @@ namespace UnityEngine {
 
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool asset;
 		public readonly Transform transform;
 		public bool activeSelf { get; private set; } = true;
 
@@ -120,7 +119,7 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public new string name { get => gameObject.name; set => gameObject.name = value; }
+		public new string name => gameObject.name;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);

@@ -148,7 +148,7 @@ namespace UnityEngine {
 			dependencies.TryGetValue(assetBundleName, out string[] d) ? d : new string[0];
 	}
 
-	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+	public enum TextureFormat { ARGB32, RGBA32 }
 
 	public class Texture : Object {
 		public int width, height;

@@ -9,7 +9,7 @@ namespace Vuforia {
 	}
 
 	public class TrackableBehaviour : MonoBehaviour {
-		public enum Status { NOT_FOUND, UNKNOWN, UNDEFINED, DETECTED, TRACKED, EXTENDED_TRACKED }
+		public enum Status { NOT_FOUND, DETECTED, TRACKED, EXTENDED_TRACKED }
 
 		readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
 		Status status = Status.NOT_FOUND;
@@ -53,7 +53,7 @@ namespace Vuforia {
 	}
 
 	public class CameraDevice {
-		public enum CameraDirection { CAMERA_DEFAULT, CAMERA_BACK, CAMERA_FRONT }
+		public enum CameraDirection { CAMERA_BACK, CAMERA_FRONT }
 
 		public static readonly CameraDevice Instance = new CameraDevice();
 		public CameraDirection direction { get; private set; } = CameraDirection.CAMERA_BACK;
@@ -88,7 +88,7 @@ namespace Vuforia {
 	}
 
 	public class VideoPlayerHelper {
-		public enum MediaState { REACHED_END, PAUSED, STOPPED, PLAYING, READY, NOT_READY, ERROR }
+		public enum MediaState { NOT_READY, PLAYING, PAUSED }
 
 		public MediaState state = MediaState.NOT_READY;
 
