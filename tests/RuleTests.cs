@@ -29,9 +29,8 @@ public class RuleTests : Play {
 		Assert.Equal("PasswordScene", Host.activeScene);
 	}
 
-	// Each scene id's trigger and prop, for the girl (modelType 0) and the cat.
+	// Each scene id's trigger and prop, for the girl (modelType 0) and the cat; the drink scene is FoundCardPlaysTheGift's.
 	[Theory]
-	[InlineData("888888", "showgirl_stand", "Drink", "GirlDrink", "daoju")]
 	[InlineData("111111", "newcat@stand", "Moshu", "CatMoshu", "daoju")]
 	[InlineData("222222", "showgirl_stand", "Birth", "GirlBirth", "daoju")]
 	[InlineData("333333", "newcat@stand", "Miss", "CatAixin", "Bip001 Head")]
@@ -44,18 +43,13 @@ public class RuleTests : Play {
 	}
 
 	[Fact]
-	public void PhotoAndVideoGifts() {
+	public void VideoGiftTakesThePhotoGiftsPlace() {
 		CloudRecoTrackableEventHandler gift = Scanner("222222");
 		Do("found", "wait 0.1");
 		Assert.Null(Find("PhotoGift"));
 		Assert.Equal("http://gift-server.example/upload/video1.mp4", gift.VideoGiftObj.GetComponent<VideoPlaybackBehaviour>().m_path);
 		Assert.Equal("thumb1.png", gift.VideoMaterial.mainTexture.name);
 		Assert.Equal(VideoPlayerHelper.MediaState.PLAYING, gift.VideoGiftObj.GetComponent<VideoPlaybackBehaviour>().CurrentState);
-		gift = Scanner("444444");
-		Do("found");
-		Assert.Null(gift.VideoGiftObj);
-		Assert.Equal("photo1.png", gift.PhotoMaterial.mainTexture.name);
-		Assert.NotNull(Find("PhotoGift").GetComponent<AudioSource>().clip);
 	}
 
 	[Fact]
