@@ -26,7 +26,7 @@ public static class Player {
 		Screen.height = 1920;
 		Host.Register("PasswordScene", PasswordScene);
 		Host.Register("SplashScene", SplashScene);
-		Host.Register("Vuforia-3-CloudRecognition", CloudRecognition);
+		Host.Register("Vuforia-3-CloudRecognition", CloudRecognition, inBundle: true);
 		Host.Register("LoadAssetBundle", () => main = Add<LoadAssetBundle>("LoadAssetBundle"));
 		Host.Register("LoadAssets", () => main = Add<LoadAssets>("LoadAssets"));
 		Host.Register("LoadScenes", () => main = Add<LoadScenes>("LoadScenes"));

@@ -734,10 +734,13 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
             if (elapsedTime > 10.0f) break;
             yield return null;
         }
-        // VoiceAudioClip is copied onto PhotoGift's AudioSource only when GetModel first builds
-        // the model. If the download ends after the first detection, that source keeps its old
-        // clip.
+        // VoiceAudioClip is copied onto PhotoGift's AudioSource when GetModel first builds the
+        // model, and here when the download ends after that detection.
         VoiceAudioClip = www2.audioClip;
+        if (PhotoGiftObj != null)
+        {
+            PhotoGiftObj.GetComponent<AudioSource>().clip = VoiceAudioClip;
+        }
     }
     /// <summary>
     /// 获取视频路径
@@ -1192,7 +1195,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                 Drinkobj.transform.localPosition = new Vector3(0, 0, 0);
             }
             StartCoroutine(WeitSeconds());
-        }else if(_motionName == "isMiss")
+        }else if(_motionName == "isMiss" && Huabanobj == null)
         {
             // Hand and head are found by the rig bone names of the active character, so the board
             // and heart follow those bones.

@@ -51,10 +51,10 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 		print (string.Empty + process);
 		ProcessText.text = process + "%";
 		myImage.uvRect = new Rect (0.5f - process * 0.01f, myImage.uvRect.y, 1f, 1f);
+		DrawAnimation (titles);
 	}
 	void OnGUI ()
 	{
-		DrawAnimation (titles);
 	}
 
 
@@ -71,6 +71,7 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 		}
 		if (!wwwJeason.isDone || !string.IsNullOrEmpty (wwwJeason.error)) { 
 			Debug.LogError (string.Format ("Fail where! \n{0}", wwwJeason.error));
+			yield break;
 		}
 		jeasonText = wwwJeason.text; 
 		print (jeasonText);
@@ -104,12 +105,20 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 				yield return www;
 				if (www.error == null) {
 					abs [i] = www.assetBundle;
-				} 
+				} else {
+					Debug.Log (www.error);
+					yield break;
+				}
 			} 
 			www2 = WWW.LoadFromCacheOrDownload (assetBundlePath + assetBundleName, _ScanerUIversion);
 			yield return www2;
-			AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
-			yield return async;
+			if (www2.error == null) {
+				AssetBundle sceneBundle = www2.assetBundle;
+				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
+				yield return async;
+			} else {
+				Debug.Log (www2.error);
+			}
 
 		} else {
 			Debug.Log (wwwManifest.error);

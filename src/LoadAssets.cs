@@ -6,7 +6,7 @@ public class LoadAssets : MonoBehaviour {
 	public string assetBundleName = "scene.unity3d";
 	// Use this for initialization
 	IEnumerator Start () {
-		string assetBundlePath = "file://D:/work/unity/UnitySpaces/GiftMarkeyV2/GiftMarkey/Assets/StreamingAssets/AssetBundles/iOS/";
+		string assetBundlePath = "file://" + Application.streamingAssetsPath + "/AssetBundles/iOS/";
 		 
 		string manifestPath = assetBundlePath + manifestName;
 		WWW wwwManifest = WWW.LoadFromCacheOrDownload (manifestPath, 0);
@@ -20,11 +20,17 @@ public class LoadAssets : MonoBehaviour {
 			for (int i = 0; i < depedentAssetBundles.Length; i++) {
 				WWW www = WWW.LoadFromCacheOrDownload(assetBundlePath + depedentAssetBundles[i], 0);
 				yield return www;
-				abs[i] = www.assetBundle;
+				if (www.error == null) {
+					abs[i] = www.assetBundle;
+				} else {
+					Debug.Log (www.error);
+					yield break;
+				}
 			}
 			WWW www2 = WWW.LoadFromCacheOrDownload(assetBundlePath + assetBundleName, 0);
 			yield return www2; 
 			if (www2.error == null) {
+				AssetBundle sceneBundle = www2.assetBundle;
 				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
 				yield return async; 
 			} else {

@@ -12,6 +12,7 @@ public class LoadScenes : MonoBehaviour {
 		yield return www;
 
 		if (www.error == null) {
+			AssetBundle sceneBundle = www.assetBundle;
 			AsyncOperation async=Application.LoadLevelAsync (sceneName);
 			yield return async; 
 		} else {

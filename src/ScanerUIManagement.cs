@@ -50,7 +50,7 @@ public class ScanerUIManagement : MonoBehaviour
 
 	void Update ()
 	{
-
+		DrawAnimation (titles);
 
 	}
 
@@ -62,7 +62,6 @@ public class ScanerUIManagement : MonoBehaviour
 	public RawImage SouluRawImage;
 	void OnGUI ()
 	{
-		DrawAnimation (titles);
 		if (isRecing) {
 			VideoTime = Time.time - nowTime;
 			madeRawImage.texture = madingTexture;
@@ -77,6 +76,7 @@ public class ScanerUIManagement : MonoBehaviour
 				if (VideoTime >= 30f) {
 					Debug.Log ("Video OK "); 
 					isRecing = false;
+					ShareREC.StopRecorder ();
 				}
 			}
 			DisUpShow.SetActive (false);
@@ -274,6 +274,9 @@ public class ScanerUIManagement : MonoBehaviour
 	{
 		GameObject cloudRecoTarget = GameObject.Find ("CloudRecoTarget");
 		GameObject Modelobj = cloudRecoTarget.GetComponent<CloudRecoTrackableEventHandler> ().Modelobj;
+		if (Modelobj == null) {
+			return;
+		}
 		isLine = !isLine;
 		if (isLine) {
 			Modelobj.transform.localRotation = Quaternion.Euler (90f, 0f, 0f);
@@ -330,7 +333,7 @@ public class ScanerUIManagement : MonoBehaviour
 	/// <param name="rect">范围，比如 new Rect(0,0,512,512)</param>
 	private void MyCaptureFunciton (Camera camera, Rect rect)
 	{
-		RenderTexture rt = new RenderTexture ((int)rect.width, (int)rect.height, 3);
+		RenderTexture rt = new RenderTexture ((int)rect.width, (int)rect.height, 24);
 		camera.targetTexture = rt;
 		camera.Render (); 
 		RenderTexture.active = rt;

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 
 public class TipScript : MonoBehaviour {
+	private bool isHiding = false;
 
 	// Use this for initialization
 	void Start () {
@@ -11,7 +12,8 @@ public class TipScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (this.GetComponent<RawImage> ().enabled) {
+		if (this.GetComponent<RawImage> ().enabled && !isHiding) {
+			isHiding = true;
 			StartCoroutine ("delayFunction");
 		}
 	}
@@ -20,5 +22,6 @@ public class TipScript : MonoBehaviour {
 		yield return new WaitForSeconds(2.0f);
 
 		this.GetComponent<RawImage> ().enabled = false;
+		isHiding = false;
 	}
 }

@@ -1,6 +1,7 @@
 // One test a job of ../shared/JOBS.md, run from the Player's scenes and commands.
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using cn.sharerec;
 using UnityEngine;
@@ -44,11 +45,27 @@ public class JobTests : Play {
 
 	[Fact]
 	public void SplashLoadsTheBundlesAndOpensTheScanner() {
+		// A new version, so that nothing comes from the cache, and a dependency that the server lacks.
+		string data = Path.Combine(System.AppContext.BaseDirectory, "data");
+		string version = File.ReadAllText(Path.Combine(data, "version"));
+		File.Move(Path.Combine(data, "props.unity3d"), Path.Combine(data, "props.moved"));
+		File.WriteAllText(Path.Combine(data, "version"), "2");
+		try {
+			Player.Open("PasswordScene");
+			Do("type 444444");
+			Until(() => Log.Contains("404 Not Found"));
+			Do("wait 0.2");
+			Assert.Equal("SplashScene", Host.activeScene);
+		} finally {
+			File.Move(Path.Combine(data, "props.moved"), Path.Combine(data, "props.unity3d"));
+			File.WriteAllText(Path.Combine(data, "version"), version);
+		}
 		Player.Open("PasswordScene");
 		Do("type 444444");
 		Until(() => Host.activeScene == "SplashScene");
 		Text percent = Find("ProcessText").GetComponent<Text>();
 		Until(() => Host.activeScene == "Vuforia-3-CloudRecognition");
+		Do("");
 		Assert.Equal("100%", percent.text);
 		CloudRecoTrackableEventHandler gift = Object.FindObjectOfType<CloudRecoTrackableEventHandler>();
 		Assert.Equal("body.mat", gift.bodyMaterial.name);
@@ -57,8 +74,8 @@ public class JobTests : Play {
 
 	[Fact]
 	public void FoundCardPlaysTheGift() {
-		CloudRecoTrackableEventHandler gift = Scanner("888888");
-		Do("found");
+		CloudRecoTrackableEventHandler gift = Scanner("888888", downloaded: false);
+		Do("found", "wait 0.3");
 		Assert.Null(Find("newcat@stand"));
 		Assert.Equal("Drink", Find("showgirl_stand").GetComponent<Animator>().current);
 		Assert.NotNull(Find("GirlDrink"));
@@ -71,7 +88,7 @@ public class JobTests : Play {
 		Assert.True(Find("Lizi").GetComponent<ParticleSystem>().isPlaying);
 		Assert.False(TrackerManager.Instance.GetTracker<ObjectTracker>().TargetFinder.recognising);
 		Assert.False(Find("titleText").GetComponent<Text>().enabled);
-		Do("wait 6.2");
+		Do("wait 5.9");
 		Assert.Equal("Bip001 R Hand", Find("beizi").transform.parent.name);
 	}
 
@@ -154,6 +171,11 @@ public class JobTests : Play {
 		Do("click UIMade");
 		Assert.False(ShareREC.recording);
 		File.Delete(Directory.GetFiles(Application.persistentDataPath, "Screenshot*.png").Single());
+		Do("click UIMade");
+		FieldInfo started = typeof(ScanerUIManagement).GetField("nowTime", BindingFlags.NonPublic | BindingFlags.Instance);
+		started.SetValue(Object.FindObjectOfType<ScanerUIManagement>(), Time.time - 30);
+		Do("");
+		Assert.False(ShareREC.recording);
 	}
 
 	[Fact]
@@ -224,13 +246,18 @@ public class JobTests : Play {
 
 	[Fact]
 	public void LoadAssetsLoadsTheIosBundlesThenTheScanner() {
+		string folder = Path.Combine(Application.streamingAssetsPath, "AssetBundles", "iOS");
 		Player.Open("LoadAssets");
-		Until(() => Log.Contains("IOS'"));
-		string folder = Path.GetDirectoryName(Regex.Match(Log, "'(.*IOS)'").Groups[1].Value);
+		Until(() => Log.Contains(Path.Combine(folder, "IOS") + "'"));
 		Directory.CreateDirectory(folder);
-		foreach (string bundle in new[] { "scene.unity3d", "characters.unity3d", "props.unity3d" })
+		foreach (string bundle in new[] { "scene.unity3d", "characters.unity3d" })
 			File.Copy(Path.Combine(System.AppContext.BaseDirectory, "data", bundle), Path.Combine(folder, bundle), true);
 		File.Copy(Path.Combine(System.AppContext.BaseDirectory, "data", "AssetBundles.ab"), Path.Combine(folder, "IOS"), true);
+		Player.Open("LoadAssets");
+		Until(() => Log.Contains("props.unity3d'"));
+		Do("wait 0.2");
+		Assert.Equal("LoadAssets", Host.activeScene);
+		File.Copy(Path.Combine(System.AppContext.BaseDirectory, "data", "props.unity3d"), Path.Combine(folder, "props.unity3d"), true);
 		Player.Open("LoadAssets");
 		Until(() => Host.activeScene == "Vuforia-3-CloudRecognition");
 	}
@@ -241,7 +268,7 @@ public class JobTests : Play {
 		File.Copy(Path.Combine(System.AppContext.BaseDirectory, "data", "scene.unity3d"), Path.Combine(Application.dataPath, "AssetBundles", "scene.unity3d"), true);
 		Player.Open("LoadScenes", "sceneAssetBundle=missing.unity3d", "sceneName=PasswordScene");
 		Until(() => Log.Contains("missing.unity3d'"));
-		Player.Open("LoadScenes", "sceneAssetBundle=scene.unity3d", "sceneName=PasswordScene");
-		Until(() => Host.activeScene == "PasswordScene");
+		Player.Open("LoadScenes", "sceneAssetBundle=scene.unity3d", "sceneName=Vuforia-3-CloudRecognition");
+		Until(() => Host.activeScene == "Vuforia-3-CloudRecognition");
 	}
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
@@ -35,21 +36,24 @@ public abstract class Play {
 
 	protected static string Do(params string[] commands) => string.Concat(commands.Select(Player.Do));
 
+	// Runs frames until done holds after one, or the time is up.
 	protected static void Until(Func<bool> done, double seconds = 10) {
 		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end)
-			Do("wait 0.05");
+		while (!done() && DateTime.UtcNow < end) {
+			Thread.Sleep(Player.FrameMilliseconds);
+			Do("");
+		}
 		Assert.True(done());
 	}
 
 	protected static GameObject Find(string name) => GameObject.Find(name);
 
-	// Unlocks the gift with this password and waits for the scanner and the gift's downloads.
-	protected static CloudRecoTrackableEventHandler Scanner(string password) {
+	// Unlocks the gift with this password and waits for the scanner and, unless told not to, the gift's downloads.
+	protected static CloudRecoTrackableEventHandler Scanner(string password, bool downloaded = true) {
 		Player.Open("PasswordScene");
 		Do("type " + password);
 		Until(() => Host.activeScene == "Vuforia-3-CloudRecognition");
-		Do("wait 0.3");
+		Do(downloaded ? "wait 0.3" : "");
 		return UnityEngine.Object.FindObjectOfType<CloudRecoTrackableEventHandler>();
 	}
 }

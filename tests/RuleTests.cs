@@ -1,4 +1,5 @@
 // The rules, branches and error paths that the jobs rest on.
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using UnityEngine;
@@ -29,7 +30,8 @@ public class RuleTests : Play {
 		Assert.Equal("PasswordScene", Host.activeScene);
 	}
 
-	// Each scene id's trigger and prop, for the girl (modelType 0) and the cat; the drink scene is FoundCardPlaysTheGift's.
+	// Each scene id's trigger and prop, for the girl (modelType 0) and the cat, built once over a loss and a find;
+	// the drink scene is FoundCardPlaysTheGift's.
 	[Theory]
 	[InlineData("111111", "newcat@stand", "Moshu", "CatMoshu", "daoju")]
 	[InlineData("222222", "showgirl_stand", "Birth", "GirlBirth", "daoju")]
@@ -37,9 +39,10 @@ public class RuleTests : Play {
 	[InlineData("444444", "showgirl_stand", "Qiaqia", null, null)]
 	public void SceneIdPicksTriggerAndProp(string password, string model, string state, string prop, string holder) {
 		Scanner(password);
-		Do("found");
+		Do("found", "lost", "found");
 		Assert.Equal(state, Find(model).GetComponent<Animator>().current);
 		Assert.Equal(holder, prop == null ? Find("daoju").GetComponentInChildren<Animation>()?.name : Find(prop).transform.parent.name);
+		Assert.Equal(prop == null ? 0 : 1, Object.FindObjectsOfType<Transform>().Count(t => t.name == prop));
 	}
 
 	[Fact]

@@ -11,6 +11,9 @@ namespace UnityEngine {
 		internal static readonly List<GameObject> scene = new List<GameObject>();
 		public static readonly List<Touch> touches = new List<Touch>();
 		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+		// The scenes that only an asset bundle holds, and those of the bundles loaded since the start.
+		static readonly HashSet<string> bundled = new HashSet<string>();
+		internal static readonly HashSet<string> loaded = new HashSet<string>();
 		static readonly List<Routine> routines = new List<Routine>();
 		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		static double last;
@@ -25,10 +28,20 @@ namespace UnityEngine {
 			public Func<bool> ready;
 		}
 
-		public static void Register(string sceneName, Action build) => builders[sceneName] = build;
+		public static void Register(string sceneName, Action build, bool inBundle = false) {
+			builders[sceneName] = build;
+			if (inBundle)
+				bundled.Add(sceneName);
+		}
+
+		// The app starts at the named scene: no bundle is loaded yet.
+		public static void Open(string sceneName) {
+			loaded.Clear();
+			Build(sceneName);
+		}
 
 		// Destroys the scene's objects and builds the named scene.
-		public static void Open(string sceneName) {
+		static void Build(string sceneName) {
 			foreach (GameObject g in scene.ToList())
 				g.Kill();
 			activeScene = sceneName;
@@ -64,12 +77,17 @@ namespace UnityEngine {
 			if (pending != null) {
 				string name = pending;
 				pending = null;
-				Safe(() => Open(name));
+				Safe(() => Build(name));
 				pendingOperation.isDone = true;
 			}
 		}
 
+		// As in Unity, a scene that a bundle holds opens only once that bundle is loaded.
 		internal static AsyncOperation Load(string sceneName) {
+			if (bundled.Contains(sceneName) && !loaded.Contains(sceneName)) {
+				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because its AssetBundle has not been loaded.");
+				return null;
+			}
 			pending = sceneName;
 			return pendingOperation = new AsyncOperation();
 		}

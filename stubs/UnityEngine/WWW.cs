@@ -88,7 +88,7 @@ namespace UnityEngine {
 	}
 
 	// The bundle format: {"materials": [name, ...], "textures": {name: [width, height]},
-	// "prefabs": {name: node}, "manifest": {bundle: [dependency, ...]}}, where a node is
+	// "prefabs": {name: node}, "manifest": {bundle: [dependency, ...]}, "scenes": [name, ...]}, where a node is
 	// {"name", "pos": [x, y, z], "active", "components": {type: {field: value}}, "children": [node, ...]}.
 	public class AssetBundle : Object {
 		static readonly JsonSerializerOptions fieldValues = new JsonSerializerOptions { IncludeFields = true };
@@ -106,6 +106,9 @@ namespace UnityEngine {
 				Host.MakeAsset(prefab);
 				assets[p.Name] = prefab;
 			}
+			if (root.TryGetProperty("scenes", out JsonElement scenes))
+				foreach (JsonElement s in scenes.EnumerateArray())
+					Host.loaded.Add(s.GetString());
 			if (root.TryGetProperty("manifest", out JsonElement manifest))
 				assets["AssetBundleManifest"] = new AssetBundleManifest {
 					dependencies = manifest.EnumerateObject().ToDictionary(d => d.Name, d => d.Value.EnumerateArray().Select(e => e.GetString()).ToArray())
