@@ -17,8 +17,8 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	public string assetBundleName = "scene.unity3d";
 	private float fps = 1.0f; 
 	// Use this for initialization WWW server response 
-	private string jeasonText;
-	WWW wwwJeason;
+	private string jsonText;
+	WWW wwwJson;
 	private IDictionary data;
 	private IDictionary data1; 
 	public static string urlUI = null;  
@@ -36,7 +36,7 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	// Use this for initialization
 	void Start () {
 		urlUI = "http://giftserver.example/Communication/GiftMarkey/Image/AR/Android/giftmarkeyscanermodels.asset"; 
-		StartCoroutine (GetJeasonText ("http://giftserver.example/Communication/GiftMarkey/ARHandler.ashx/ar/show?sceneId=",-2));
+		StartCoroutine (GetJsonText ("http://giftserver.example/Communication/GiftMarkey/ARHandler.ashx/ar/show?sceneId=",-2));
 	}
 
 
@@ -58,24 +58,24 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	}
 
 
-	IEnumerator GetJeasonText (string jeasonUrl,int sceneId)
+	IEnumerator GetJsonText (string jsonUrl,int sceneId)
 	{
-		wwwJeason = new WWW (jeasonUrl + sceneId + "&onlyversion=1");
-		print (jeasonUrl + sceneId + "&onlyversion=1");
+		wwwJson = new WWW (jsonUrl + sceneId + "&onlyversion=1");
+		print (jsonUrl + sceneId + "&onlyversion=1");
 		float elapsedTime = 0.0f; 
-		while (!wwwJeason.isDone) {
+		while (!wwwJson.isDone) {
 			elapsedTime += Time.deltaTime;
 			if (elapsedTime > 10.0f)
 				break;
 			yield return null;
 		}
-		if (!wwwJeason.isDone || !string.IsNullOrEmpty (wwwJeason.error)) { 
-			Debug.LogError (string.Format ("Fail where! \n{0}", wwwJeason.error));
+		if (!wwwJson.isDone || !string.IsNullOrEmpty (wwwJson.error)) { 
+			Debug.LogError (string.Format ("Fail where! \n{0}", wwwJson.error));
 			yield break;
 		}
-		jeasonText = wwwJeason.text; 
-		print (jeasonText);
-		GetData (jeasonText); 
+		jsonText = wwwJson.text; 
+		print (jsonText);
+		GetData (jsonText); 
 		_ScanerUIversion = int.Parse (data1 ["version"].ToString ());
 		StartCoroutine (LoadUI ());
 		 
