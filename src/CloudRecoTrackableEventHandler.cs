@@ -279,7 +279,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     private bool mHasBeenFound = false;
     private float mSecondsSinceLost;
     private bool mLostTracking = false;
-    string vodioNameStr;
+    string videoNameStr;
     private bool isWait;
 
 
@@ -298,12 +298,12 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
 
     private float time;
     private float fps = 1;
-    private int nowFram = 0;
-    private int defualtSceneId;
+    private int nowFrame = 0;
+    private int defaultSceneId;
 
     #endregion PRIVATE_MEMBER_VARIABLES
 
-    #region UNTIY_MONOBEHAVIOUR_METHODS
+    #region UNITY_MONOBEHAVIOUR_METHODS
 
     void Awake()
     {
@@ -524,7 +524,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     }
 
 
-    IEnumerator WeitSeconds()
+    IEnumerator WaitSeconds()
     {
 
 
@@ -535,7 +535,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         GameObject.Find("beizi").transform.SetParent(GameObject.Find("Bip001 R Hand").transform);
 
     }
-    #endregion UNTIY_MONOBEHAVIOUR_METHODS
+    #endregion UNITY_MONOBEHAVIOUR_METHODS
 
     void LoadUI()
     {
@@ -777,13 +777,13 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
             if (elapsedTime > 10.0f) break;
             yield return null;
         }
-        // The file name comes from vodioNameStr, which nothing shown ever sets, and the stream is
+        // The file name comes from videoNameStr, which nothing shown ever sets, and the stream is
         // closed without a using block, so a throwing Write leaves the file open.
-        Stream outStream = File.Create(Application.persistentDataPath + "/" + vodioNameStr);
+        Stream outStream = File.Create(Application.persistentDataPath + "/" + videoNameStr);
         byte[] fileBytes = www3.bytes;
         outStream.Write(fileBytes, 0, fileBytes.Length);
         outStream.Close();
-        print(Application.persistentDataPath + "/" + vodioNameStr);
+        print(Application.persistentDataPath + "/" + videoNameStr);
     }
 
     void MobileOnClick()
@@ -868,14 +868,14 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         // texture. An empty texture array throws at the indexer.
         if (time >= 1 / fps)
         {
-            nowFram += 1;
+            nowFrame += 1;
             time = 0;
-            if (nowFram >= tex.Length)
+            if (nowFrame >= tex.Length)
             {
-                nowFram = 0;
+                nowFrame = 0;
             }
         }
-        VoiceBtnMat.mainTexture = tex[nowFram];
+        VoiceBtnMat.mainTexture = tex[nowFrame];
     }
 
     #region PRIVATE_METHODS
@@ -1194,7 +1194,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                 Drinkobj.transform.localScale = new Vector3(1f, 1f, 1f);
                 Drinkobj.transform.localPosition = new Vector3(0, 0, 0);
             }
-            StartCoroutine(WeitSeconds());
+            StartCoroutine(WaitSeconds());
         }else if(_motionName == "isMiss" && Huabanobj == null)
         {
             // Hand and head are found by the rig bone names of the active character, so the board

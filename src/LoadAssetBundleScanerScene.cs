@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class LoadAssetBundleScanerScene : MonoBehaviour
 {
 	public static int _ScanerUIversion;
-	private int process;
+	private int progress;
 	public Text ProcessText;
 	public Text titleText;  
 	public string[] titles;
@@ -46,11 +46,11 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	{
 		if (wwwUICloud != null) {
 			// 获取加载进度
-			process = (int)(wwwUICloud.progress * 100f);
+			progress = (int)(wwwUICloud.progress * 100f);
 		} 
-		print (string.Empty + process);
-		ProcessText.text = process + "%";
-		myImage.uvRect = new Rect (0.5f - process * 0.01f, myImage.uvRect.y, 1f, 1f);
+		print (string.Empty + progress);
+		ProcessText.text = progress + "%";
+		myImage.uvRect = new Rect (0.5f - progress * 0.01f, myImage.uvRect.y, 1f, 1f);
 		DrawAnimation (titles);
 	}
 	void OnGUI ()
@@ -98,10 +98,10 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 			AssetBundle manifestBundle = wwwManifest.assetBundle;
 			AssetBundleManifest manifest = (AssetBundleManifest)manifestBundle.LoadAsset ("AssetBundleManifest"); 
 			manifestBundle.Unload (false);
-			string[] depedentAssetBundles = manifest.GetAllDependencies (assetBundleName);
-			AssetBundle[] abs = new AssetBundle[depedentAssetBundles.Length];
-			for (int i = 0; i < depedentAssetBundles.Length; i++) {
-				WWW www = WWW.LoadFromCacheOrDownload (assetBundlePath + depedentAssetBundles [i], _ScanerUIversion);
+			string[] dependentAssetBundles = manifest.GetAllDependencies (assetBundleName);
+			AssetBundle[] abs = new AssetBundle[dependentAssetBundles.Length];
+			for (int i = 0; i < dependentAssetBundles.Length; i++) {
+				WWW www = WWW.LoadFromCacheOrDownload (assetBundlePath + dependentAssetBundles [i], _ScanerUIversion);
 				yield return www;
 				if (www.error == null) {
 					abs [i] = www.assetBundle;
@@ -136,21 +136,21 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 		}  
 	} 
 	private float time = 0.0f;
-	private int nowFram = 0;
+	private int nowFrame = 0;
 	void DrawAnimation (string[] title)
 	{
 		time += Time.deltaTime;
 		//计时器的时间+上两帧的时间
 		if (time >= 1f / fps) { 
-			nowFram ++; 
+			nowFrame ++; 
 			time = 0;
 			//重置时间，这很重要，因为下次要重新计算是否过了1秒钟  
-			if (nowFram >= title.Length) {
+			if (nowFrame >= title.Length) {
 				//当记录的当前帧大于等于总帧数,说明动画播放完了  
-				nowFram = 0; 
+				nowFrame = 0; 
 			}
 		} 
-		titleText.text = title [nowFram]; 
+		titleText.text = title [nowFrame]; 
 	}
 
 }

@@ -15,10 +15,10 @@ public class LoadAssets : MonoBehaviour {
 			AssetBundle manifestBundle = wwwManifest.assetBundle;
 			AssetBundleManifest manifest = (AssetBundleManifest)manifestBundle.LoadAsset ("AssetBundleManifest"); 
 			manifestBundle.Unload(false);
-		    string[] depedentAssetBundles = manifest.GetAllDependencies(assetBundleName);
-			AssetBundle[] abs = new AssetBundle[depedentAssetBundles.Length];
-			for (int i = 0; i < depedentAssetBundles.Length; i++) {
-				WWW www = WWW.LoadFromCacheOrDownload(assetBundlePath + depedentAssetBundles[i], 0);
+		    string[] dependentAssetBundles = manifest.GetAllDependencies(assetBundleName);
+			AssetBundle[] abs = new AssetBundle[dependentAssetBundles.Length];
+			for (int i = 0; i < dependentAssetBundles.Length; i++) {
+				WWW www = WWW.LoadFromCacheOrDownload(assetBundlePath + dependentAssetBundles[i], 0);
 				yield return www;
 				if (www.error == null) {
 					abs[i] = www.assetBundle;

@@ -80,7 +80,7 @@ public class PWUIManagement : MonoBehaviour
 
 	public void UITestDefualt ()
 	{ 
-		StartCoroutine (GetRespose ("888888"));
+		StartCoroutine (GetResponse ("888888"));
 	}
 
 	public void UIBack ()
@@ -98,10 +98,10 @@ public class PWUIManagement : MonoBehaviour
 
 	void PwFunction ()
 	{  
-		StartCoroutine (GetRespose (myInputField.GetComponent<InputField> ().text));
+		StartCoroutine (GetResponse (myInputField.GetComponent<InputField> ().text));
 	}
 
-	IEnumerator GetRespose (string pwStr)
+	IEnumerator GetResponse (string pwStr)
 	{ 
 
 		wwwPW = new WWW ("http://giftserver.example/Communication/GiftMarkey/BlessingHandler.ashx/blessing/show?password=" + pwStr + "&userId=3");

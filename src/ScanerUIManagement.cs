@@ -56,13 +56,13 @@ public class ScanerUIManagement : MonoBehaviour
 
 
 	private float time = 0.0f;
-	private int nowFram = 0;
-	private bool isRecing = false;
+	private int nowFrame = 0;
+	private bool isRecording = false;
 	private float nowTime;
 	public RawImage SouluRawImage;
 	void OnGUI ()
 	{
-		if (isRecing) {
+		if (isRecording) {
 			VideoTime = Time.time - nowTime;
 			madeRawImage.texture = madingTexture;
 			zhushuiRawImage.enabled = true;
@@ -75,7 +75,7 @@ public class ScanerUIManagement : MonoBehaviour
 				Debug.Log ("Video 5 s ");
 				if (VideoTime >= 30f) {
 					Debug.Log ("Video OK "); 
-					isRecing = false;
+					isRecording = false;
 					ShareREC.StopRecorder ();
 				}
 			}
@@ -125,7 +125,7 @@ public class ScanerUIManagement : MonoBehaviour
 		print ("Made");
 		if (SelectPho) {
 			Debug.Log ("MadePho");
-			MyCaptureFunciton (Camera.main, new Rect (0, 0, Screen.width, Screen.height));
+			MyCaptureFunction (Camera.main, new Rect (0, 0, Screen.width, Screen.height));
 
 		} else {
 			Debug.Log ("MadeRec");
@@ -302,25 +302,25 @@ public class ScanerUIManagement : MonoBehaviour
 		time += Time.deltaTime;
 		//计时器的时间+上两帧的时间
 		if (time >= 1f / fps) { 
-			nowFram ++; 
+			nowFrame ++; 
 			time = 0;
 			//重置时间，这很重要，因为下次要重新计算是否过了1秒钟  
-			if (nowFram >= title.Length) {
+			if (nowFrame >= title.Length) {
 				//当记录的当前帧大于等于总帧数,说明动画播放完了  
-				nowFram = 0; 
+				nowFrame = 0; 
 			}
 		} 
-		titleText.text = title [nowFram]; 
+		titleText.text = title [nowFrame]; 
 	}
 
 	void RecFunction ()
 	{
-		isRecing = !isRecing;
+		isRecording = !isRecording;
 		nowTime = Time.time;
-		if (isRecing) {
+		if (isRecording) {
 			ShareREC.StartRecorder ();
 		} else {
-			MyCaptureFunciton (Camera.main, new Rect (0, 0, Screen.width, Screen.height));
+			MyCaptureFunction (Camera.main, new Rect (0, 0, Screen.width, Screen.height));
 			ShareREC.StopRecorder ();
 		}
 
@@ -331,7 +331,7 @@ public class ScanerUIManagement : MonoBehaviour
 	/// </summary>
 	/// <param name="camera">Camera</param>
 	/// <param name="rect">范围，比如 new Rect(0,0,512,512)</param>
-	private void MyCaptureFunciton (Camera camera, Rect rect)
+	private void MyCaptureFunction (Camera camera, Rect rect)
 	{
 		RenderTexture rt = new RenderTexture ((int)rect.width, (int)rect.height, 24);
 		camera.targetTexture = rt;
