@@ -244,7 +244,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     /// <summary>
     /// PlayerPref解析对象
     /// </summary>
-    private IDictionary data1;
+    private IDictionary giftData;
 
 
     /// <summary>
@@ -340,25 +340,25 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         // resumes the prop clip at speed 1; stopping sets the same clip's speed to 0.
         if (isAnimation == true)
         {
-            foreach (Animator demoAnimator in animatorComponents)
+            foreach (Animator animator in animatorComponents)
             {
-                print(demoAnimator.GetCurrentAnimatorStateInfo(0).IsName("Kiss"));
+                print(animator.GetCurrentAnimatorStateInfo(0).IsName("Kiss"));
 
                 //如果动画不是默认的动画，UI是打开状态
-                if (demoAnimator.GetCurrentAnimatorStateInfo(0).IsName("Defualt") == false)
+                if (animator.GetCurrentAnimatorStateInfo(0).IsName("Defualt") == false)
                 {
-                    if (demoAnimator.GetCurrentAnimatorStateInfo(0).IsName("finel")== false)
+                    if (animator.GetCurrentAnimatorStateInfo(0).IsName("finel")== false)
                     {
                         //播放粒子和动画效果
-                        foreach (var demoParticleSystem in particleSystemComponents)
+                        foreach (var particle in particleSystemComponents)
                         {
                             
 
 
                             print("yaayyayay~~~~~~~~~~~~~~~");
-                            if (demoParticleSystem.isPlaying == false)
+                            if (particle.isPlaying == false)
                             {
-                                demoParticleSystem.Play();
+                                particle.Play();
                             }
                         }
                         // Only the first matching clip of moshu, drink and birthday has its speed
@@ -384,7 +384,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                     }
                 }
 
-                if (demoAnimator.GetCurrentAnimatorStateInfo(0).IsName("finel") == true)
+                if (animator.GetCurrentAnimatorStateInfo(0).IsName("finel") == true)
                 {
                     //切换动画时，字也变更时，显示字体
                     print("oh~~~~~~");
@@ -436,7 +436,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                     WordsTextMesh.gameObject.SetActive(true);
                     InputWords.startTyping = true;
                 }
-                else if (demoAnimator.GetCurrentAnimatorStateInfo(0).IsName("Defualt") == true)
+                else if (animator.GetCurrentAnimatorStateInfo(0).IsName("Defualt") == true)
                 {
                     WordsTextMesh.gameObject.SetActive(false);
                 }
@@ -495,9 +495,9 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
             //关闭卡片上的粒子
             if (MoshuCardObj != null)
             {
-                foreach (ParticleSystem demo in MoshuCardObj.GetComponentsInChildren<ParticleSystem>())
+                foreach (ParticleSystem particle in MoshuCardObj.GetComponentsInChildren<ParticleSystem>())
                 {
-                    demo.Pause();
+                    particle.Pause();
                 }
             }
         }
@@ -561,12 +561,12 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     }
     void GetData(string response)
     {
-        // A response that fails to parse leaves data null, and data1 keeps any earlier value.
+        // A response that fails to parse leaves data null, and giftData keeps any earlier value.
         data = (IDictionary)MiniJSON.Json.Deserialize(response);
         if (data != null)
         {
-            data1 = (IDictionary)data["data"];
-            print(data1["sceneId"].ToString());
+            giftData = (IDictionary)data["data"];
+            print(giftData["sceneId"].ToString());
         }
     }
 
@@ -577,9 +577,9 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     public void GetAnimaStatus()
     {
         // Scene selection comes from the JSON saved in PlayerPrefs under "responsePW"; its "data"
-        // object must hold "sceneId", or data1 stays null and the parse below throws.
+        // object must hold "sceneId", or giftData stays null and the parse below throws.
         GetData(PlayerPrefs.GetString("responsePW"));
-        _sceneId = int.Parse(data1["sceneId"].ToString());
+        _sceneId = int.Parse(giftData["sceneId"].ToString());
        
         // _sceneId indexes both audio arrays directly, so each array needs at least sceneId + 1
         // entries; a larger id throws here before the switch runs.
@@ -634,20 +634,20 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     {
 
 
-        PersonName = data1["toName"].ToString();
-        Words = data1["toMessage"].ToString();
+        PersonName = giftData["toName"].ToString();
+        Words = giftData["toMessage"].ToString();
         PersonTextMesh.text = PersonName;
         WordsTextMesh.text = Words;
 
 
-        print("0000000000000000" + data1["videoPath"].ToString());
+        print("0000000000000000" + giftData["videoPath"].ToString());
         // An empty videoPath marks a photo gift, which needs imagePath and voicePath. Otherwise it
         // is a video gift, and the video itself is only created later in GetModel.
-        if (data1["videoPath"].ToString() == string.Empty)
+        if (giftData["videoPath"].ToString() == string.Empty)
         {
             isPhotoGift = true;
-            PhotoPath = data1["imagePath"].ToString();
-            VoicePath = data1["voicePath"].ToString();     
+            PhotoPath = giftData["imagePath"].ToString();
+            VoicePath = giftData["voicePath"].ToString();     
             PhotoPath = GetFullPath(PhotoPath);
             VoicePath = GetFullPath(VoicePath);
             print(PhotoPath);
@@ -658,10 +658,10 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         else
         {
             isPhotoGift = false;
-            PhotoPath = data1["imagePath"].ToString();
+            PhotoPath = giftData["imagePath"].ToString();
             PhotoPath = GetFullPath(PhotoPath);
             StartCoroutine(GetVideoImage(PhotoPath));
-            VideoPath = data1["videoPath"].ToString();
+            VideoPath = giftData["videoPath"].ToString();
             VideoPath = GetFullPath(VideoPath);
            
         }
@@ -670,20 +670,20 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     /// <summary>
     /// 获取全路径
     /// </summary>
-    /// <param name="_str"></param>
+    /// <param name="_path"></param>
     /// <returns></returns>
-    string GetFullPath(string _str)
+    string GetFullPath(string _path)
     {
 
-        string[] temTrains;
-        temTrains = _str.Split('~');
-        print(temTrains[1]);
+        string[] pathParts;
+        pathParts = _path.Split('~');
+        print(pathParts[1]);
         // Only the part after the first '~' is kept and appended to the server root. For example,
-        // "x~/gift/a.jpg" becomes ".../gift/a.jpg". A path with no '~' throws on temTrains[1].
-        _str = @"http://gift-server.example" + temTrains[1];
+        // "x~/gift/a.jpg" becomes ".../gift/a.jpg". A path with no '~' throws on pathParts[1].
+        _path = @"http://gift-server.example" + pathParts[1];
 
-        print(_str);
-        return _str;
+        print(_path);
+        return _path;
 
     }
     /// <summary>
@@ -697,38 +697,38 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         // Each download waits at most about 10 seconds of frame time and then reads whatever the
         // WWW holds. A slow or failed request can leave an empty or placeholder texture or clip.
         float elapsedTime = 0.0f;
-        WWW www1 = new WWW(_photoPath);
+        WWW www = new WWW(_photoPath);
 
-        while (!www1.isDone)
+        while (!www.isDone)
         {
             elapsedTime += Time.deltaTime;
             if (elapsedTime > 10.0f) break;
             yield return null;
         }
-        PhotoTexture = www1.texture;
+        PhotoTexture = www.texture;
         PhotoMaterial.mainTexture = PhotoTexture;
     }
     IEnumerator GetVideoImage(string _photoPath)
     {
 
         float elapsedTime = 0.0f;
-        WWW www1 = new WWW(_photoPath);
+        WWW www = new WWW(_photoPath);
 
-        while (!www1.isDone)
+        while (!www.isDone)
         {
             elapsedTime += Time.deltaTime;
             if (elapsedTime > 10.0f) break;
             yield return null;
         }
-        VideoMaterial.mainTexture = www1.texture;
+        VideoMaterial.mainTexture = www.texture;
     }
     IEnumerator GetVoice(string _voicePath)
     {
 
         float elapsedTime = 0.0f;
-        WWW www2 = new WWW(_voicePath);
+        WWW www = new WWW(_voicePath);
 
-        while (!www2.isDone)
+        while (!www.isDone)
         {
             elapsedTime += Time.deltaTime;
             if (elapsedTime > 10.0f) break;
@@ -736,7 +736,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         }
         // VoiceAudioClip is copied onto PhotoGift's AudioSource when GetModel first builds the
         // model, and here when the download ends after that detection.
-        VoiceAudioClip = www2.audioClip;
+        VoiceAudioClip = www.audioClip;
         if (PhotoGiftObj != null)
         {
             PhotoGiftObj.GetComponent<AudioSource>().clip = VoiceAudioClip;
@@ -753,9 +753,9 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         // is ever left from this method.
         VideoObjPrefab.GetComponent<VideoPlaybackBehaviour>().m_path = myPath;
         VideoPlaybackBehaviour[] foundObjects = (VideoPlaybackBehaviour[])FindObjectsOfType(typeof(VideoPlaybackBehaviour));
-        foreach(VideoPlaybackBehaviour temObj in foundObjects)
+        foreach(VideoPlaybackBehaviour foundObject in foundObjects)
         {
-            Destroy(temObj.gameObject);
+            Destroy(foundObject.gameObject);
         }
         VideoGiftObj = Instantiate(VideoObjPrefab) as GameObject;
         VideoGiftObj.transform.SetParent(Modelobj.transform);
@@ -769,9 +769,9 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     IEnumerator DownLoadVideo(string url)
     {
         float elapsedTime = 0.0f;
-        WWW www3 = new WWW(url);
-        print(@"http://gift-server.example" + data1["videoPath"].ToString());
-        while (!www3.isDone)
+        WWW www = new WWW(url);
+        print(@"http://gift-server.example" + giftData["videoPath"].ToString());
+        while (!www.isDone)
         {
             elapsedTime += Time.deltaTime;
             if (elapsedTime > 10.0f) break;
@@ -780,7 +780,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         // The file name comes from videoNameStr, which nothing shown ever sets, and the stream is
         // closed without a using block, so a throwing Write leaves the file open.
         Stream outStream = File.Create(Application.persistentDataPath + "/" + videoNameStr);
-        byte[] fileBytes = www3.bytes;
+        byte[] fileBytes = www.bytes;
         outStream.Write(fileBytes, 0, fileBytes.Length);
         outStream.Close();
         print(Application.persistentDataPath + "/" + videoNameStr);
@@ -825,16 +825,16 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                                 // Tapping anything other than VoiceBtn toggles every animator
                                 // between paused (speed 0) and running. isAnimation follows the
                                 // last animator visited.
-                                foreach (Animator me in animatorComponents)
+                                foreach (Animator animator in animatorComponents)
                                 {
-                                    if (me.speed != 0)
+                                    if (animator.speed != 0)
                                     {
-                                        me.speed = 0;
+                                        animator.speed = 0;
                                         isAnimation = false;
                                     }
                                     else
                                     {
-                                        me.speed = 1;
+                                        animator.speed = 1;
                                         isAnimation = true;
                                     }
                                 }
@@ -1057,7 +1057,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
                 Daoju = GameObject.Find("daoju");
 
                 MaoHuziObj = GameObject.Find("alpha");
-                if(data1["modelType"].ToString()=="0")
+                if(giftData["modelType"].ToString()=="0")
                 {
                     // The two music clips were chosen by sceneId in GetAnimaStatus; here only the
                     // girl or cat variant is picked.
@@ -1106,7 +1106,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
 
         }
 
-        if(data1["modelType"].ToString()=="0")
+        if(giftData["modelType"].ToString()=="0")
         {
             print("girl");
             TargetCat.SetActive(false);
@@ -1137,7 +1137,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         //加载模型
         if (_motionName == "isMoshu" &&MoshuModelobj == null)
         {
-            if(data1["modelType"].ToString()=="0")
+            if(giftData["modelType"].ToString()=="0")
             {
                 MoshuModelobj = Instantiate(GirlMoshuobjPrefab, transform.position, Quaternion.Euler(0, 0, 0)) as GameObject;
                 MoshuModelobj.transform.SetParent(Daoju.transform);
@@ -1162,7 +1162,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         }
         else if (_motionName == "isBirth" && Birthobj == null)
         {
-            if(data1["modelType"].ToString()=="0")
+            if(giftData["modelType"].ToString()=="0")
             {
                 Birthobj = Instantiate(GirlBirthobjPrefab, transform.position, Quaternion.Euler(0, 0, 0)) as GameObject;
                 Birthobj.transform.SetParent(Daoju.transform);
@@ -1180,7 +1180,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         }
         else if (_motionName == "isDrink" && Drinkobj == null)
         {
-            if(data1["modelType"].ToString()=="0")
+            if(giftData["modelType"].ToString()=="0")
             {
                 Drinkobj = Instantiate(GirlDrinkobjPrefab, transform.position, Quaternion.Euler(-90, 0, 0)) as GameObject;
                 Drinkobj.transform.SetParent(Daoju.transform);
@@ -1201,7 +1201,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
             // and heart follow those bones.
             HandObj = GameObject.Find("Bip001 R Hand");
             MouseObj= GameObject.Find("Bip001 Head");
-            if (data1["modelType"].ToString() == "0")
+            if (giftData["modelType"].ToString() == "0")
             {
                 Huabanobj = Instantiate(GirlHuabanPrefab, transform.position, Quaternion.Euler(0, 0, 0)) as GameObject;
                 Huabanobj.transform.SetParent(HandObj.transform);

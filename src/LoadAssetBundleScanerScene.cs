@@ -20,12 +20,12 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	private string jsonText;
 	WWW wwwJson;
 	private IDictionary data;
-	private IDictionary data1; 
+	private IDictionary sceneData; 
 	public static string urlUI = null;  
 
 
 
-	private WWW www2;
+	private WWW wwwScene;
 	public static AssetBundle abScaner;
 	private WWW wwwUICloud;
 
@@ -76,7 +76,7 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 		jsonText = wwwJson.text; 
 		print (jsonText);
 		GetData (jsonText); 
-		_ScanerUIversion = int.Parse (data1 ["version"].ToString ());
+		_ScanerUIversion = int.Parse (sceneData ["version"].ToString ());
 		StartCoroutine (LoadUI ());
 		 
 	}
@@ -84,8 +84,8 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 	void GetData (string response)
 	{
 		data = (IDictionary)Json.Deserialize (response); 
-		data1 = (IDictionary)data ["data"]; 
-		print (data1 ["version"].ToString ());
+		sceneData = (IDictionary)data ["data"]; 
+		print (sceneData ["version"].ToString ());
 	}
 
 	IEnumerator LoadUIAssets ()
@@ -110,14 +110,14 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 					yield break;
 				}
 			} 
-			www2 = WWW.LoadFromCacheOrDownload (assetBundlePath + assetBundleName, _ScanerUIversion);
-			yield return www2;
-			if (www2.error == null) {
-				AssetBundle sceneBundle = www2.assetBundle;
+			wwwScene = WWW.LoadFromCacheOrDownload (assetBundlePath + assetBundleName, _ScanerUIversion);
+			yield return wwwScene;
+			if (wwwScene.error == null) {
+				AssetBundle sceneBundle = wwwScene.assetBundle;
 				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
 				yield return async;
 			} else {
-				Debug.Log (www2.error);
+				Debug.Log (wwwScene.error);
 			}
 
 		} else {

@@ -27,14 +27,14 @@ public class LoadAssets : MonoBehaviour {
 					yield break;
 				}
 			}
-			WWW www2 = WWW.LoadFromCacheOrDownload(assetBundlePath + assetBundleName, 0);
-			yield return www2; 
-			if (www2.error == null) {
-				AssetBundle sceneBundle = www2.assetBundle;
+			WWW wwwScene = WWW.LoadFromCacheOrDownload(assetBundlePath + assetBundleName, 0);
+			yield return wwwScene; 
+			if (wwwScene.error == null) {
+				AssetBundle sceneBundle = wwwScene.assetBundle;
 				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
 				yield return async; 
 			} else {
-				Debug.Log (www2.error);
+				Debug.Log (wwwScene.error);
 			}
 		} else {
 			Debug.Log (wwwManifest.error);

@@ -29,12 +29,12 @@ public class PWUIManagement : MonoBehaviour
 		nameList.Add ("TestRawImage");
 		nameList.Add ("BackRawImage");
 		nameList.Add ("XRawImage"); 
-		foreach (string tempStr in nameList) {
-			GameObject btnTest = GameObject.Find (tempStr); 
-			Button btn = btnTest.GetComponent<Button> (); 
+		foreach (string btnName in nameList) {
+			GameObject btnObj = GameObject.Find (btnName); 
+			Button btn = btnObj.GetComponent<Button> (); 
 			//添加事件监听
 			btn.onClick.AddListener (() => {
-				OnClick (btnTest);
+				OnClick (btnObj);
 			}); 
 
 		} 
@@ -90,8 +90,8 @@ public class PWUIManagement : MonoBehaviour
 		AndroidJNI.AttachCurrentThread ();
 		using (AndroidJavaClass jc= new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
 			using (AndroidJavaObject jo=jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
-				AndroidJavaClass jc1 = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
-				jc1.CallStatic ("gotoMain");
+				AndroidJavaClass utilClass = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
+				utilClass.CallStatic ("gotoMain");
 			}
 		}
 	}

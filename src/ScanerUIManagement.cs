@@ -146,8 +146,8 @@ public class ScanerUIManagement : MonoBehaviour
 		AndroidJNI.AttachCurrentThread ();
 		using (AndroidJavaClass jc= new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
 			using (AndroidJavaObject jo=jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
-				AndroidJavaClass jc1 = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
-				jc1.CallStatic ("gotoMain");
+				AndroidJavaClass utilClass = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
+				utilClass.CallStatic ("gotoMain");
 			}
 		}
 	}
@@ -183,8 +183,8 @@ public class ScanerUIManagement : MonoBehaviour
 		AndroidJNI.AttachCurrentThread ();
 		using (AndroidJavaClass jc= new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
 			using (AndroidJavaObject jo=jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
-				AndroidJavaClass jc1 = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
-				jc1.CallStatic ("gotoShare");
+				AndroidJavaClass utilClass = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
+				utilClass.CallStatic ("gotoShare");
 			}
 		}
 	}
@@ -195,8 +195,8 @@ public class ScanerUIManagement : MonoBehaviour
 		AndroidJNI.AttachCurrentThread ();
 		using (AndroidJavaClass jc= new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
 			using (AndroidJavaObject jo=jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
-				AndroidJavaClass jc1 = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
-				jc1.CallStatic ("gotoHelp");
+				AndroidJavaClass utilClass = new AndroidJavaClass ("com.Fensabex.GiftMarkeyNew.TelteRaUtil");
+				utilClass.CallStatic ("gotoHelp");
 
 			}
 		}
