@@ -675,8 +675,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
     string GetFullPath(string _path)
     {
 
-        string[] pathParts;
-        pathParts = _path.Split('~');
+        string[] pathParts = _path.Split('~');
         print(pathParts[1]);
         // Only the part after the first '~' is kept and appended to the server root. For example,
         // "x~/gift/a.jpg" becomes ".../gift/a.jpg". A path with no '~' throws on pathParts[1].
@@ -757,7 +756,7 @@ public class CloudRecoTrackableEventHandler : MonoBehaviour, ITrackableEventHand
         {
             Destroy(foundObject.gameObject);
         }
-        VideoGiftObj = Instantiate(VideoObjPrefab) as GameObject;
+        VideoGiftObj = Instantiate(VideoObjPrefab);
         VideoGiftObj.transform.SetParent(Modelobj.transform);
         // Rotation -90 on X matches the -90 used when the finale turns the video gift in Update.
         // Changing one without the other makes the gift snap at the start of the turn.

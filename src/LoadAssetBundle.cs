@@ -43,7 +43,7 @@ public class LoadAssetBundle : MonoBehaviour
 
         myTexture = ab.LoadAsset("texture.jpg") as Texture2D;
         GameObject gobj = ab.LoadAsset(assetName) as GameObject;
-        GameObject obj = Instantiate(gobj);
+        Instantiate(gobj);
 
     }
 }

@@ -53,9 +53,6 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 		myImage.uvRect = new Rect (0.5f - progress * 0.01f, myImage.uvRect.y, 1f, 1f);
 		DrawAnimation (titles);
 	}
-	void OnGUI ()
-	{
-	}
 
 
 	IEnumerator GetJsonText (string jsonUrl,int sceneId)
@@ -114,8 +111,7 @@ public class LoadAssetBundleScanerScene : MonoBehaviour
 			yield return wwwScene;
 			if (wwwScene.error == null) {
 				AssetBundle sceneBundle = wwwScene.assetBundle;
-				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
-				yield return async;
+				yield return Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
 			} else {
 				Debug.Log (wwwScene.error);
 			}

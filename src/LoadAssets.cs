@@ -31,8 +31,7 @@ public class LoadAssets : MonoBehaviour {
 			yield return wwwScene; 
 			if (wwwScene.error == null) {
 				AssetBundle sceneBundle = wwwScene.assetBundle;
-				AsyncOperation async=Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
-				yield return async; 
+				yield return Application.LoadLevelAsync ("Vuforia-3-CloudRecognition");
 			} else {
 				Debug.Log (wwwScene.error);
 			}

@@ -13,8 +13,7 @@ public class LoadScenes : MonoBehaviour {
 
 		if (www.error == null) {
 			AssetBundle sceneBundle = www.assetBundle;
-			AsyncOperation async=Application.LoadLevelAsync (sceneName);
-			yield return async; 
+			yield return Application.LoadLevelAsync (sceneName);
 		} else {
 			Debug.Log (www.error);
 		}

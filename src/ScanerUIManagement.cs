@@ -350,7 +350,7 @@ public class ScanerUIManagement : MonoBehaviour
 		string filename = Application.persistentDataPath + "/Screenshot" + System.DateTime.Now.ToString ("yyyyMMddHHmmss") + ".png";
 		File.WriteAllBytes (filename, bytes);
 		Debug.Log (string.Format ("截屏了一张照片: {0}", filename));
-		SouluRawImage.GetComponent<RawImage> ().texture = screenShot;
+		SouluRawImage.texture = screenShot;
 
 	} 
 }
